@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using VALRELIO.Runtime.DataService;
 using Client = VALRELIO.Runtime.GSql.Client.ADO;
 
 namespace VALRELIO.Services.GSqlWraper
