@@ -1,4 +1,3 @@
-using VALRELIO.Services.GSqlWraper;
 using System.Xml.Serialization;
 
 namespace VALRELIO.Services.GSqlWraper

@@ -1,4 +1,3 @@
-using VALRELIO.Services.GSqlWraper;
 using System.Xml.Serialization;
 using System.Data;
 
