@@ -20,7 +20,7 @@ namespace VALRELIO.Services.GSqlWraper
         /// <summary>
         /// Pairs a success flag with a message for this config; it is never set in this class.
         /// </summary>
-        public System.Collections.Generic.KeyValuePair<bool, string> Status { get; set; }
+        public KeyValuePair<bool, string> Status { get; set; }
 
     }
 }
